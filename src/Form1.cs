@@ -126,6 +126,7 @@ namespace Speech2Music
             if (musicWAVfile != null)
             {
                 playWAV(musicWAVfile);
+                musicPlayLine();
             }
         }
 
@@ -322,6 +323,8 @@ namespace Speech2Music
             }
             if (waveReader != null)
             {
+                // The playback line's timer reads this reader, so it goes with it.
+                disposePlayTimer();
                 waveReader.Dispose();
                 waveReader = null;
             }
@@ -371,6 +374,8 @@ namespace Speech2Music
             if ((musicWAVfile != null) && (speechWAVfile != null))
             {
                 processinglbl.Text = "PROCESSING";
+                // The shift holds the message loop, so the label is painted before it starts.
+                Application.DoEvents();
                 // StereoToMono also sets sampleRate and bitsPerSample. Speech is converted last,
                 // so its values are the ones in effect below.
                 StereoToMono(musicWAVfile, musicWAVfileMono);
@@ -477,6 +482,10 @@ namespace Speech2Music
 
                         num += fftSize;
                         countSecond++;
+
+                        // The shifts work on data_l in place, so the next chunk starts again from
+                        // the unshifted speech.
+                        GetWaveData(speechWAVfileMono, out speechheader, out this.speechdata, out sampleRate, out data_l, out data_r);
                     }
 
                     // Writes the final result and loads it into the shift viewer.
@@ -561,7 +570,7 @@ namespace Speech2Music
 
            for (int x = 0; x < amplitudes.Length; x++ )
            {
-               amplitudes[x] = c[x].Real;
+               amplitudes[x] = c[x].Magnitude;
            }
 
             max = amplitudes.Max();
@@ -610,8 +619,9 @@ namespace Speech2Music
                 if(data_l != null)
                     PitchShifter.PitchShift(2f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
 
-                // Every octave step re-encodes all of data_l into shiftdata.
-                Form1.ResetChannels(data_l, data_r, ref shiftdata);
+                // Every octave step re-encodes all of data_l into the scratch copydata, so the
+                // chunks already in shiftdata stay as they are.
+                Form1.ResetChannels(data_l, data_r, ref copydata);
                 oct--;
             }
             while(oct < 0)
@@ -619,7 +629,7 @@ namespace Speech2Music
                 if (data_l != null)
                     PitchShifter.PitchShift(0.5f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
 
-                Form1.ResetChannels(data_l, data_r, ref shiftdata);
+                Form1.ResetChannels(data_l, data_r, ref copydata);
                 oct++;
             }
 
@@ -749,7 +759,7 @@ namespace Speech2Music
             Array.Copy(bytes, offset, data, 0, dataSize);
 
             int pos = 0;
-            while (offset < dataSize)
+            while (pos < valueCount)
             {
                 left[pos] = BytesToNormalized_16(bytes[offset], bytes[offset + 1]);
                 offset += 2;
