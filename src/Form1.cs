@@ -444,8 +444,13 @@ namespace Speech2Music
                     Array.Copy(this.speechdata, shiftdata, this.speechdata.Length);
                     Array.Copy(this.speechdata, copydata, this.speechdata.Length);
 
+                    // The shifts work on data_l in place, so each chunk starts again from this
+                    // copy of the unshifted speech.
+                    float[] unshifted_l = (float[])data_l.Clone();
+
                     while (countSecond < counter)
                     {
+                        Array.Copy(unshifted_l, data_l, data_l.Length);
                         musicreader.Read(musicsamples, 0, musicsamples.Length);
                         speechreader.Read(speechsamples, 0, speechsamples.Length);
 
@@ -482,10 +487,6 @@ namespace Speech2Music
 
                         num += fftSize;
                         countSecond++;
-
-                        // The shifts work on data_l in place, so the next chunk starts again from
-                        // the unshifted speech.
-                        GetWaveData(speechWAVfileMono, out speechheader, out this.speechdata, out sampleRate, out data_l, out data_r);
                     }
 
                     // Writes the final result and loads it into the shift viewer.
@@ -619,9 +620,8 @@ namespace Speech2Music
                 if(data_l != null)
                     PitchShifter.PitchShift(2f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
 
-                // Every octave step re-encodes all of data_l into the scratch copydata, so the
+                // Only data_l is shifted here. ShiftValue encodes it into copydata once, so the
                 // chunks already in shiftdata stay as they are.
-                Form1.ResetChannels(data_l, data_r, ref copydata);
                 oct--;
             }
             while(oct < 0)
@@ -629,7 +629,6 @@ namespace Speech2Music
                 if (data_l != null)
                     PitchShifter.PitchShift(0.5f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
 
-                Form1.ResetChannels(data_l, data_r, ref copydata);
                 oct++;
             }
 
