@@ -491,11 +491,11 @@ namespace Speech2Music
 
                     // Writes the final result and loads it into the shift viewer.
                     WriteShift();
-
-                    musicreader.Close();
-                    speechreader.Close();
                     
                 }
+                // Closed whether or not the shift ran, so neither mono file stays open.
+                musicreader.Close();
+                speechreader.Close();
                 processinglbl.Text = "";
             }
         }
@@ -642,6 +642,11 @@ namespace Speech2Music
         /// <param name="mf">Music Frequency</param>
         public void ShiftValue(float sf, float mf, int fftSize, int count)
         {
+            // A silent chunk peaks at bin 0, so it has no pitch to fold octaves by or to shift
+            // toward. Its speech stays as it is in shiftdata.
+            if (sf <= 0 || mf <= 0)
+                return;
+
             float freqdifference = mf / sf;
             // Bytes per chunk. The mono 16-bit output has 2 bytes per sample, so fftSize 44100
             // gives 88200 bytes, and chunk count starts at byte 88200 * count.
@@ -677,7 +682,7 @@ namespace Speech2Music
             }
 
             // Only this chunk's bytes move from the freshly shifted copy into shiftdata.
-            Array.Copy(copydata, fs2 * count, shiftdata, fs2 * count, fs2);
+            Array.Copy(copydata, fftSize * 2 * count, shiftdata, fftSize * 2 * count, fs2);
 
             //write to a wav file
             shiftWAVfile = "TestPitchShift.wav";

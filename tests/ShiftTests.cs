@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using NAudio.Wave;
@@ -48,11 +49,28 @@ namespace Speech2Music.Tests
         }
 
         [Fact]
-        public void FilesOfDifferentLengthsWriteNothing()
+        public void ASilentMusicChunkLeavesItsSpeechAsItIs()
+        {
+            string music = Tone("music.wav", 440, 2);
+            byte[] bytes = File.ReadAllBytes(music);
+            Array.Clear(bytes, 46, 88200);
+            File.WriteAllBytes(music, bytes);
+            // Off the test's thread, so that a shift that never ends fails the test.
+            Task shift = Task.Run(() => Shift(Tone("speech.wav", 200, 2), music, true));
+
+            Assert.True(shift.Wait(30000));
+            Assert.InRange(Pitch("TestPitchShift.wav", 0, 1), 195, 205);
+            Assert.InRange(Pitch("TestPitchShift.wav", 1, 1), 430, 450);
+        }
+
+        [Fact]
+        public void FilesOfDifferentLengthsWriteNothingAndReleaseBothMonoFiles()
         {
             Shift(Tone("speech.wav", 200, 1.5), Tone("music.wav", 440, 1.0), true);
 
             Assert.False(File.Exists("TestPitchShift.wav"));
+            File.Open("musicMono.wav", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            File.Open("speechMono.wav", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
