@@ -100,8 +100,7 @@ namespace Speech2Music
             // Counts the open forms. Exactly one means only this main form is open, so a new About
             // box is created; otherwise the existing one is brought forward.
             int valid = 0;
-            FormCollection fc = Application.OpenForms;
-            foreach (Form frm in fc)
+            foreach (Form frm in Application.OpenForms)
                 valid++;
 
             if (valid == 1)
@@ -390,10 +389,9 @@ namespace Speech2Music
                 byte[] speechdata = File.ReadAllBytes(speechWAVfileMono);
                 this.shiftdata = new byte[speechdata.Length];
 
-                int miniBlock = musicdata.Length;
                 // The shift only runs when both mono files have the same byte length. Otherwise
                 // the label is cleared and nothing is written.
-                if (miniBlock == speechdata.Length)
+                if (musicdata.Length == speechdata.Length)
                 {
 
                     int countSecond = 0;
@@ -428,9 +426,6 @@ namespace Speech2Music
                     {
                         countSecond = 1;
                     }
-
-                    float[] FFTmusicarray = new float[counter];
-                    float[] FFTspeecharray = new float[counter];
 
                     //Get waveData info
                     GetWaveData(speechWAVfileMono, out speechheader, out this.speechdata, out sampleRate, out data_l, out data_r);
@@ -557,14 +552,11 @@ namespace Speech2Music
 
             for (int x = 0; x < c.Length; x++)
             {
-                var items = new System.Numerics.Complex(samples[x], 0);
-
-                c[x] = items;
+                c[x] = new System.Numerics.Complex(samples[x], 0);
             }
 
             MathNet.Numerics.IntegralTransforms.Fourier.Forward(c);
 
-            double max = 0;
             // Only the first half of the bins is searched, because for real input the upper half
             // mirrors the lower.
             double[] amplitudes = new double[c.Length / 2];
@@ -574,7 +566,7 @@ namespace Speech2Music
                amplitudes[x] = c[x].Magnitude;
            }
 
-            max = amplitudes.Max();
+            double max = amplitudes.Max();
 
            // Returns a bin index, not Hz. IndexOf gives the lowest bin when several bins share the
            // maximum. Bin k is k / (N / sampleRate) Hz, which is why callers divide by the chunk
@@ -582,9 +574,7 @@ namespace Speech2Music
            // 2 samples leaves amplitudes empty, and Max throws.
            int maxIndex = amplitudes.ToList().IndexOf(max);
 
-           float max2 = maxIndex;
-
-           return max2;
+           return maxIndex;
         }
 
         /// <summary>
@@ -596,7 +586,6 @@ namespace Speech2Music
         public int ShiftOctave(float sf, float mf)
         {
             int oct = 0;
-            int val = oct;
 
             float test = mf;
 
@@ -614,11 +603,11 @@ namespace Speech2Music
                 test /= 2f;
             }
 
-            val = oct;
+            int val = oct;
             while(oct > 0)
             {
                 if(data_l != null)
-                    PitchShifter.PitchShift(2f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
+                    PitchShifter.PitchShift(2f, data_l.Length, 1024, 10, this.sampleRate, data_l);
 
                 // Only data_l is shifted here. ShiftValue encodes it into copydata once, so the
                 // chunks already in shiftdata stay as they are.
@@ -627,7 +616,7 @@ namespace Speech2Music
             while(oct < 0)
             {
                 if (data_l != null)
-                    PitchShifter.PitchShift(0.5f, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
+                    PitchShifter.PitchShift(0.5f, data_l.Length, 1024, 10, this.sampleRate, data_l);
 
                 oct++;
             }
@@ -671,7 +660,7 @@ namespace Speech2Music
                }
 
             if (data_l != null)
-                PitchShifter.PitchShift(freqdifference, data_l.Length, 1024, 10, (float)this.sampleRate, data_l);
+                PitchShifter.PitchShift(freqdifference, data_l.Length, 1024, 10, this.sampleRate, data_l);
 
             Form1.ResetChannels(data_l, data_r, ref copydata);
             
@@ -795,7 +784,6 @@ namespace Speech2Music
 
             int sampleCount = left.Length;
 
-            int j = -1;
             // A MemoryStream over an existing array cannot grow, so data must hold 2 bytes per
             // sample per channel. Writing past its end throws NotSupportedException. Samples go
             // out interleaved, left then right.
@@ -807,7 +795,6 @@ namespace Speech2Music
                     byte left1;
                     byte left2;
 
-                    j++;
                     NormalizedToBytes_16(left[i],
                                         k,
                                             out left1,
@@ -818,7 +805,6 @@ namespace Speech2Music
 
                     if (right != null)
                     {
-                        j++;
                         NormalizedToBytes_16(right[i],
                                                 k,
                                                     out left1,
