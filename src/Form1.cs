@@ -99,11 +99,11 @@ namespace Speech2Music
         {
             // Counts the open forms. Exactly one means only this main form is open, so a new About
             // box is created; otherwise the existing one is brought forward.
-            int valid = 0;
+            int openForms = 0;
             foreach (Form frm in Application.OpenForms)
-                valid++;
+                openForms++;
 
-            if (valid == 1)
+            if (openForms == 1)
             { AboutForm = new About(); AboutForm.Show(); }
             else
                 AboutForm.Activate();
@@ -395,7 +395,7 @@ namespace Speech2Music
                 {
 
                     int countSecond = 0;
-                    int num = 0;
+                    int chunkStart = 0;
 
                     // Byte length / 2 counts 16-bit samples, header bytes included.
                     musicsamples = new float[musicdata.Length / 2];
@@ -452,9 +452,9 @@ namespace Speech2Music
                         float[] temparrayspeech = new float[fftSize];
                         int h = 0;
 
-                        // num is the sample offset of the current chunk, so both temporary arrays
-                        // cover the same span of the two recordings.
-                        for (int x = num; x < num + fftSize; x++)
+                        // chunkStart is the sample offset of the current chunk, so both temporary
+                        // arrays cover the same span of the two recordings.
+                        for (int x = chunkStart; x < chunkStart + fftSize; x++)
                         {
                             //fill samples
                             temparrayspeech[h] = speechsamples[x];
@@ -463,7 +463,7 @@ namespace Speech2Music
                         float[] temparraymusic = new float[fftSize];
                         h = 0;
 
-                        for (int x = num; x < num + fftSize; x++)
+                        for (int x = chunkStart; x < chunkStart + fftSize; x++)
                         {
                             temparraymusic[h] = musicsamples[x];
                             h++;
@@ -480,7 +480,7 @@ namespace Speech2Music
 
                         ShiftValue(speechfreq, musicfreq, fftSize, countSecond);
 
-                        num += fftSize;
+                        chunkStart += fftSize;
                         countSecond++;
                     }
 
@@ -603,7 +603,7 @@ namespace Speech2Music
                 test /= 2f;
             }
 
-            int val = oct;
+            int octaves = oct;
             while(oct > 0)
             {
                 if(data_l != null)
@@ -621,7 +621,7 @@ namespace Speech2Music
                 oct++;
             }
 
-            return val;
+            return octaves;
         }
 
         /// <summary>
@@ -792,26 +792,26 @@ namespace Speech2Music
                 for (int i = 0; i < sampleCount; i++)
                 {
 
-                    byte left1;
-                    byte left2;
+                    byte firstByte;
+                    byte secondByte;
 
                     NormalizedToBytes_16(left[i],
                                         k,
-                                            out left1,
-                                                out left2);
+                                            out firstByte,
+                                                out secondByte);
 
-                    writer.Write(left1);
-                    writer.Write(left2);
+                    writer.Write(firstByte);
+                    writer.Write(secondByte);
 
                     if (right != null)
                     {
                         NormalizedToBytes_16(right[i],
                                                 k,
-                                                    out left1,
-                                                        out left2);
+                                                    out firstByte,
+                                                        out secondByte);
 
-                        writer.Write(left1);
-                        writer.Write(left2);
+                        writer.Write(firstByte);
+                        writer.Write(secondByte);
                     }
                 }
             }
@@ -830,11 +830,11 @@ namespace Speech2Music
                                                     out byte firstByte,
                                                         out byte secondByte)
         {
-            short maxSpeechBits = (short)(value * k);
+            short sample = (short)(value * k);
 
             // Low byte first, matching the order read by BytesToNormalized_16.
-            firstByte = (byte)(maxSpeechBits & 0xff);
-            secondByte = (byte)(maxSpeechBits >> 8);
+            firstByte = (byte)(sample & 0xff);
+            secondByte = (byte)(sample >> 8);
         }
 
         #endregion
